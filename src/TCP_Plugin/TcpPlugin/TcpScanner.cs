@@ -74,7 +74,7 @@ public class TcpScanner : SocketScanner
                 tcpClient.EndConnect(res);
 
                 var remote = (IPEndPoint)tcpClient.Client.RemoteEndPoint;
-                string? info = $"Connection established to {remote.Address}:{Port} in {elapsed} ms";
+                string info = $"Connection established to {remote.Address}:{Port} in {elapsed} ms";
                 // Связь успешно установлена
                 OnSucceeded(elapsed, info);
             }
